@@ -67,8 +67,9 @@ namespace Microsoft.Reporting.WinForms
             {
                 document.PrintPage += (sender, e) =>
                 {
-                    // The page is in hundredths of an inch; the controls are at 96 pixels an inch.
-                    e.Graphics.ScaleTransform(100f / 96, 100f / 96);
+                    // The page is drawn in points; the controls are at 96 pixels an inch.
+                    e.Graphics.PageUnit = GraphicsUnit.Point;
+                    e.Graphics.ScaleTransform(72f / 96, 72f / 96);
                     foreach (Control control in Controls)
                     {
                         Rectangle place = control.Bounds;
