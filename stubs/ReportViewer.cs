@@ -63,7 +63,7 @@ namespace Microsoft.Reporting.WinForms
         public DialogResult PrintDialog()
         {
             using (PrintDocument document = new PrintDocument())
-            using (PrintDialog dialog = new PrintDialog { Document = document, UseEXDialog = true })
+            using (PrintDialog dialog = new PrintDialog { Document = document })
             {
                 document.PrintPage += (sender, e) =>
                 {

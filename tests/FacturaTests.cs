@@ -22,7 +22,7 @@ namespace FacturaElectronicaBrasaro.Tests
             try
             {
                 Factura factura = Sistema.getInstancia.ObtenerFactura();
-                GlobalVariables.ExecutableName = "FacturaElectronicaBrasaro.exe";
+                GlobalVariables.ExecutableName = Path.GetFileName(typeof(frmFactura).Assembly.Location);
                 using (frmFactura form = new frmFactura(factura))
                 {
                     form.Show();
