@@ -112,7 +112,7 @@ namespace FacturaElectronicaBrasaro
             AFIP.fecha = Convert.ToDateTime(_Factura.FechaFactura);
             AFIP.cuit = _Factura.CUITCliente;
             AFIP.ptoVta = puntoVenta;
-            AFIP.tipoCmp = 1;
+            AFIP.tipoCmp = Convert.ToInt32(_Factura.TipoFactura.Codigo);
             AFIP.nroCmp = nroCMP;
             AFIP.importe = _Factura.Total;
             AFIP.moneda = "ARS";
@@ -134,7 +134,9 @@ namespace FacturaElectronicaBrasaro
             // The QR payload is Base64 of the indented JSON taken as ASCII bytes, so any non-ASCII
             // character in the serialized fields becomes '?'. The image is scaled to 300x300
             // before it is saved for the report.
-            Bitmap bitmap = new Bitmap(codigoBarra.Write("https://www.afip.gob.ar/fe/qr/?p=" + codigoBase64Factura), 300, 300);
+            Bitmap imagenQr = codigoBarra.Write("https://www.afip.gob.ar/fe/qr/?p=" + codigoBase64Factura);
+            Bitmap bitmap = new Bitmap(imagenQr, 300, 300);
+            imagenQr.Dispose();
             PBCodigoQr.Image= bitmap;
             String rutaArchivo = AppDomain.CurrentDomain.BaseDirectory + @"\ImagenQR\";
             if (!System.IO.Directory.Exists(rutaArchivo))
@@ -282,6 +284,8 @@ namespace FacturaElectronicaBrasaro
                 // The non-taxed subtotal also includes TotalGravamenes, the same value shown in
                 // SubTotal1.
                 Valores += String.Format("{0}${1}", Environment.NewLine, String.Format("{0:0.00}", _Factura.TotalNoGravado + _Factura.TotalGravamenes));
+                // The subtotal row is a line too, so the sections below append to it.
+                PrimeraVezNombres = false;
                 if (!PrimeraVezNombres)
                 {
                     Nombres += Environment.NewLine;
@@ -378,6 +382,7 @@ namespace FacturaElectronicaBrasaro
                 // overwrites the earlier image.
                 String archivo = String.Format(@"{0}{1}.jpg", rutaArchivo, Numero);
                 ImagenCodigo.Save(archivo);
+                ImagenCodigo.Dispose();
                 return "File:" + archivo;
             }
             else

@@ -36,20 +36,47 @@ namespace FacturaElectronicaBrasaro.Tests
                     }
                     Assert.Contains("$434.57", viewer.Controls["DetalleValores"].Text);
 
-                    BarcodeReader lector = new BarcodeReader();
-                    Assert.Equal(factura.CodigoBarra, lector.Decode((Bitmap)((PictureBox)viewer.Controls["ImagenCodigoBarra"]).Image).Text);
-                    string qr = lector.Decode((Bitmap)((PictureBox)viewer.Controls["ImagenQr"]).Image).Text;
-                    const string Direccion = "https://www.afip.gob.ar/fe/qr/?p=";
-                    Assert.StartsWith(Direccion, qr);
-                    JObject datos = JObject.Parse(Encoding.ASCII.GetString(Convert.FromBase64String(qr.Substring(Direccion.Length))));
+                    Assert.Equal(factura.CodigoBarra, new BarcodeReader().Decode((Bitmap)((PictureBox)viewer.Controls["ImagenCodigoBarra"]).Image).Text);
+                    JObject datos = DatosQr(viewer);
                     Assert.Equal(12345, (int)datos["nroCmp"]);
                     Assert.Equal(1184.77m, (decimal)datos["importe"]);
+                    Assert.Equal(1, (int)datos["tipoCmp"]);
+                }
+
+                // A type B invoice with no non-taxed expenses, then with no expenses at all: both subtotal rows stay.
+                factura.TipoFactura.Codigo = "06";
+                factura.GastosNoGravados.Clear();
+                foreach (bool sinGastos in new[] { false, true })
+                {
+                    if (sinGastos)
+                    {
+                        factura.GastosGravados.Clear();
+                    }
+                    using (frmFactura form = new frmFactura(factura))
+                    {
+                        form.Show();
+                        Control viewer = form.Controls["reportViewer1"];
+                        string detalle = viewer.Controls["Detalle"].Text;
+                        Assert.Contains("SUBTOTAL NO GRAVADOS", detalle);
+                        Assert.Contains("SUBTOTAL GRAVADOS", detalle);
+                        Assert.Contains("Percepcion IVA", detalle);
+                        Assert.Contains("$434.57", viewer.Controls["DetalleValores"].Text);
+                        Assert.Equal(6, (int)DatosQr(viewer)["tipoCmp"]);
+                    }
                 }
             }
             finally
             {
                 File.Delete(Archivo);
             }
+        }
+
+        private static JObject DatosQr(Control viewer)
+        {
+            string qr = new BarcodeReader().Decode((Bitmap)((PictureBox)viewer.Controls["ImagenQr"]).Image).Text;
+            const string Direccion = "https://www.afip.gob.ar/fe/qr/?p=";
+            Assert.StartsWith(Direccion, qr);
+            return JObject.Parse(Encoding.ASCII.GetString(Convert.FromBase64String(qr.Substring(Direccion.Length))));
         }
 
         [Fact]
