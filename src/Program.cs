@@ -2,17 +2,8 @@ using System;
 using System.IO;
 using System.Windows.Forms;
 using System.Reflection;
-using Microsoft.Reporting.WinForms;
 
 using FacturaElectronica;
-using iTextSharp.text;
-using iTextSharp.text.pdf;
-using ZXing;
-
-using Newtonsoft.Json;
-using ZXing.Common;
-using ZXing.Datamatrix;
-using ZXing.Datamatrix.Encoder;
 
 
 namespace FacturaElectronicaBrasaro
