@@ -1,9 +1,7 @@
 using System;
 using System.IO;
 using System.Drawing;
-using System.Diagnostics;
 using System.Windows.Forms;
-using System.Reflection;
 using Microsoft.Reporting.WinForms;
 
 using FacturaElectronica;
@@ -72,10 +70,6 @@ namespace FacturaElectronicaBrasaro
             // A second refresh is needed because the QR parameter is only set after CargarReporte
             // has already refreshed the report.
             reportViewer1.RefreshReport();
-            
-            Assembly assembly = Assembly.GetExecutingAssembly();
-            FileVersionInfo fileVersionInfo = FileVersionInfo.GetVersionInfo(assembly.Location);
-            String version = fileVersionInfo.FileVersion;
         }
         private void generarQR()
         {
@@ -122,9 +116,6 @@ namespace FacturaElectronicaBrasaro
             Byte[] byteFactura = System.Text.Encoding.ASCII.GetBytes(JsonFactura);
             string codigoBase64Factura = System.Convert.ToBase64String(byteFactura);
 
-            var UTF8string = System.Text.Encoding.UTF8.GetBytes(JsonFactura);
-            var codigoBase64FacturaUTF8 = System.Convert.ToBase64String(UTF8string);
-
             // The QR payload is Base64 of the indented JSON taken as ASCII bytes, so any non-ASCII
             // character in the serialized fields becomes '?'. The image is scaled to 300x300
             // before it is saved for the report.
@@ -137,15 +128,12 @@ namespace FacturaElectronicaBrasaro
             {
                 System.IO.Directory.CreateDirectory(rutaArchivo);
             }
-            SaveFileDialog saveFileDialog = new SaveFileDialog();
-
-            saveFileDialog.FileName = rutaArchivo + @"ImagenQR.png";
-            PBCodigoQr.Image.Save(saveFileDialog.FileName);
-            String rArchivo = "File:" + saveFileDialog.FileName;
+            String archivoQr = rutaArchivo + @"ImagenQR.png";
+            PBCodigoQr.Image.Save(archivoQr);
 
             // The report reads external images through a "File:" path, which needs
             // EnableExternalImages set in Form1_Load before this parameter is applied.
-            AgregarParametro("QrImagen", "File:" + saveFileDialog.FileName);
+            AgregarParametro("QrImagen", "File:" + archivoQr);
             
         }
 
