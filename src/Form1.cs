@@ -33,8 +33,8 @@ namespace FacturaElectronicaBrasaro
             
             // The window takes 95% of the primary screen height, for example 1080 px becomes 1026
             // px.
-            this.Height = (int)((Double)(Screen.PrimaryScreen.Bounds.Height) * 0.95);
-            this.Text = GlobalVariables.ExecutableName + " v." + Application.ProductVersion.ToString();
+            this.Height = (int)(Screen.PrimaryScreen.Bounds.Height * 0.95);
+            this.Text = GlobalVariables.ExecutableName + " v." + Application.ProductVersion;
             this.Refresh();
             String path = "";
             reportViewer1.LocalReport.EnableExternalImages = true;
